@@ -1,0 +1,11 @@
+using System;
+
+namespace VALNEVIK.Huxley.VersionIndependent.Utilities.Logging
+{
+    public interface ILogger
+    {
+        void Debug(string message);
+        void Information(string message);
+        void ErrorException(string message, Exception exception);
+    }
+}
