@@ -13,10 +13,10 @@ namespace VALNEVIK.Huxley.Library.WindowsService
         /// The logger is built on first use, so file logging is set up before the first message in
         /// Main is written.
         /// </summary>
-        private static readonly Lazy<ILogger> LazyLogger = new Lazy<ILogger>(GetLogManager);
+        private static readonly Lazy<ILogger> LazyLogger = new Lazy<ILogger>(CreateLogger);
         private static ILogger Logger { get { return LazyLogger.Value; } }
 
-        private static ILogger GetLogManager()
+        private static ILogger CreateLogger()
         {
             var commonApplicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             // Logs go under the machine-wide application data folder, so they do not depend on the
