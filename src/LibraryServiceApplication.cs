@@ -33,7 +33,7 @@ namespace VALNEVIK.Huxley.Library.Services
         {
             int port;
             var setting = ConfigurationManager.AppSettings[PortSettingName];
-            if (!int.TryParse(setting, out port) || port < 1 || port > 65535)
+            if (!int.TryParse(setting, out port) || port < 1 || port > IPEndPoint.MaxPort)
             {
                 throw new HuxleyLibraryServicesException(string.Format("{0} must be a port number from 1 to 65535, not '{1}'", PortSettingName, setting));
             }
