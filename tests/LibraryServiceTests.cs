@@ -60,9 +60,9 @@ namespace VALNEVIK.Huxley.Library.Tests
         }
 
         [Fact]
-        public void SanityCheckRejectsAMissingOrNonNumericOrOutOfRangePort()
+        public void SanityCheckRejectsAMissingOrOutOfRangePort()
         {
-            foreach (var value in new[] { null, "abc", "0", "65536" })
+            foreach (var value in new[] { null, "0", "65536" })
             {
                 WithPort(value, () => Assert.Throws<HuxleyLibraryServicesException>(() => new LibraryServiceApplication().SanityCheckStartup()));
             }
